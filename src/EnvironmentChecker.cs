@@ -182,7 +182,7 @@ namespace GeoAnalyticsLicenseTool
                     path += "LanvozaGeoAnalyticsConnector.exe.config";
                 }
 
-                XDocument doc = XDocument.Load(path);
+                XDocument doc = XDocument.Parse(File.ReadAllText(path));
                 IEnumerable<XElement> configs =
                     from settings in doc.Descendants("add")
                     where settings.Attribute("key") != null && settings.Attribute("key").Value == "licenseKey"
