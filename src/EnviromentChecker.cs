@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace GeoAnalyticsLicenseTool
@@ -145,6 +146,10 @@ namespace GeoAnalyticsLicenseTool
             {
                 return "!!! Could not update the license file. Please make sure that the GeoAnalytics Extensions are installed at the selected path. If needed you can change the path above." + Environment.NewLine;
             }
+            catch (UnauthorizedAccessException e)
+            {
+                return "!!! Could not update the license file. Please make sure that the GeoAnalytics Extensions are installed at the selected path. If needed you can change the path above." + Environment.NewLine;
+            }
         }
 
         private static string getTimestamp()
@@ -165,7 +170,7 @@ namespace GeoAnalyticsLicenseTool
                 {
                     path += "LanvozaGeoAnalyticsConnector.exe.config";
                 }
-                XDocument config = XDocument.Load(path);
+                XDocument config = XDocument.Parse(File.ReadAllText(path));
                 var configSettings = from settings in config.Descendants("add")
                       where settings.Attribute("key") != null && settings.Attribute("key").Value == "licenseKey"
                               select settings;
@@ -180,6 +185,14 @@ namespace GeoAnalyticsLicenseTool
             catch (IOException e)
             {
                 updatedText = "No installed GeoAnalytics connector found for " + enviroment + ". This might be OK depending on what you have installed" + Environment.NewLine;
+            }
+            catch (UnauthorizedAccessException e)
+            {
+                updatedText = "!!! Could not update the GeoAnalytics connector Licences for " + enviroment + ". Please make sure that you may change its config, or run this tool as administrator." + Environment.NewLine;
+            }
+            catch (XmlException e)
+            {
+                updatedText = "!!! Could not update the GeoAnalytics connector Licences for " + enviroment + ". Its config is not valid." + Environment.NewLine;
             }
 
             return updatedText;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace GeoAnalyticsLicenseTool
@@ -160,6 +161,10 @@ namespace GeoAnalyticsLicenseTool
             {
                 return "!!! Could not update the license file. Please make sure that the GeoAnalytics Extensions are installed at the selected path. If needed you can change the path above." + Environment.NewLine;
             }
+            catch (UnauthorizedAccessException)
+            {
+                return "!!! Could not update the license file. Please make sure that the GeoAnalytics Extensions are installed at the selected path. If needed you can change the path above." + Environment.NewLine;
+            }
 
         }
 
@@ -199,6 +204,14 @@ namespace GeoAnalyticsLicenseTool
             catch (IOException)
             {
                 return "No installed GeoAnalytics connector found for " + environmentString + ". This might be OK depending on what you have installed" + Environment.NewLine;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return "!!! Could not update the GeoAnalytics connector Licences for " + environmentString + ". Please make sure that you may change its config, or run this tool as administrator." + Environment.NewLine;
+            }
+            catch (XmlException)
+            {
+                return "!!! Could not update the GeoAnalytics connector Licences for " + environmentString + ". Its config is not valid." + Environment.NewLine;
             }
         }
 

@@ -118,5 +118,18 @@ namespace GeoAnalyticsLicenseTool.Tests
                 EnvironmentChecker.updateLicense("NEW", EnvironmentChecker.Environments.QSD, path, newFolder()));
             Assert.Equal("NEW", EnvironmentChecker.getOldSerial(path));
         }
+
+        [Fact]
+        public void UpdateLicenseReportsAnInvalidConnectorConfigInBothCheckers()
+        {
+            string path = writeLicense(newFolder(), "'OLD'");
+            string connectorFolder = newFolder();
+            File.WriteAllText(connectorFolder + "\\" + CONFIG_NAME, "<configuration><appSettings>");
+
+            Assert.Equal("Updated license for GeoAnalytics Map usage" + Environment.NewLine + "!!! Could not update the GeoAnalytics connector Licences for QSD. Its config is not valid." + Environment.NewLine,
+                EnvironmentChecker.updateLicense("NEW", EnvironmentChecker.Environments.QSD, path, connectorFolder));
+            Assert.Equal("Updated license for GeoAnalytics Map usage" + Environment.NewLine + "!!! Could not update the GeoAnalytics connector Licences for " + connectorFolder + ". Its config is not valid." + Environment.NewLine,
+                EnviromentChecker.updateLicense("NEW", EnviromentChecker.Enviroments.QSD, path, connectorFolder));
+        }
     }
 }
