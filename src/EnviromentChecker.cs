@@ -16,7 +16,7 @@ namespace GeoAnalyticsLicenseTool
 
         private static string QV_CONNECTOR_PATH = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles) + "\\Common Files\\QlikTech\\Custom Data\\QvLanvozaConnector\\LanvozaGeoAnalyticsConnector.exe.config";
         private static string QS_CONNECTOR_PATH = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles) + "\\Common Files\\Qlik\\Custom Data\\QvLanvozaConnector\\LanvozaGeoAnalyticsConnector.exe.config";
-        private static DateTime NINETEENHUNDRED_SEVENTY = new DateTime(1970, 1, 1);
+        private static DateTime UNIX_EPOCH = new DateTime(1970, 1, 1);
         public enum Enviroments
         {
             NONE = 0, QVD, QVS, QSS, QSD
@@ -154,7 +154,7 @@ namespace GeoAnalyticsLicenseTool
 
         private static string getTimestamp()
         {
-            return ((long)DateTime.UtcNow.Subtract(NINETEENHUNDRED_SEVENTY).TotalMilliseconds).ToString();
+            return ((long)DateTime.UtcNow.Subtract(UNIX_EPOCH).TotalMilliseconds).ToString();
         }
 
         private static string fixConnectorConfigs(string serial, string path, string enviroment)

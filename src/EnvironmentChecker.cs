@@ -124,7 +124,7 @@ namespace GeoAnalyticsLicenseTool
             return Environments.NONE;
         }
 
-        private static DateTime NINETEENHUNDRED_SEVENTY = new DateTime(1970, 1, 1);
+        private static DateTime UNIX_EPOCH = new DateTime(1970, 1, 1);
         internal static String updateLicense(string serial, Environments enviroment, string path, string connectorPath)
         {
             string timestamp = getTimestamp();
@@ -170,7 +170,7 @@ namespace GeoAnalyticsLicenseTool
 
         private static string getTimestamp()
         {
-            return ((long)DateTime.UtcNow.Subtract(NINETEENHUNDRED_SEVENTY).TotalMilliseconds).ToString();
+            return ((long)DateTime.UtcNow.Subtract(UNIX_EPOCH).TotalMilliseconds).ToString();
         }
 
         private static string fixConnectorConfigs(string serial, string path, Environments enviroment)
