@@ -193,9 +193,9 @@ namespace GeoAnalyticsLicenseTool
                     where settings.Attribute("key") != null && settings.Attribute("key").Value == "licenseKey"
                     select settings;
 
-                foreach (XElement xele in configs)
+                foreach (XElement setting in configs)
                 {
-                    xele.Attribute("value").Value = serial;
+                    setting.Attribute("value").Value = serial;
                 }
                 doc.Save(path);
 
