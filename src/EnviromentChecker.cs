@@ -118,8 +118,7 @@ namespace GeoAnalyticsLicenseTool
 
         internal static string updateLicense(string serial, Enviroments enviroment, string path, string connectorPath)
         {
-            string timestamp = getTimestamp();
-            serial = serial + ":" + timestamp;
+            serial = serial + ":" + getTimestamp();
             try
             {
                 string javascriptText = File.ReadAllText(path + "/ideviomap/license.js");
@@ -129,8 +128,7 @@ namespace GeoAnalyticsLicenseTool
                     string newText = codeSplit[0] + "'" + serial + "'" + codeSplit[2];
                     File.WriteAllText(path + "/ideviomap/license.js",newText);
                     string updatedText = "Updated license for GeoAnalytics Map usage" + Environment.NewLine;
-                    string updatedConntectorConfigsText = fixConnectorConfigs(serial, connectorPath, connectorPath);
-                    updatedText += updatedConntectorConfigsText;
+                    updatedText += fixConnectorConfigs(serial, connectorPath, connectorPath);
                     return updatedText;
                 }
                 else

@@ -127,8 +127,7 @@ namespace GeoAnalyticsLicenseTool
         private static DateTime UNIX_EPOCH = new DateTime(1970, 1, 1);
         internal static String updateLicense(string serial, Environments enviroment, string path, string connectorPath)
         {
-            string timestamp = getTimestamp();
-            serial = serial + ":" + timestamp;
+            serial = serial + ":" + getTimestamp();
             try
             {
                 string licenseText = File.ReadAllText(path + "/ideviomap/license.js");
@@ -143,8 +142,7 @@ namespace GeoAnalyticsLicenseTool
                     {
                         connectorPath = getConnectorPath(enviroment);
                     }
-                    string connectorMessage = fixConnectorConfigs(serial, connectorPath, enviroment);
-                    msg += connectorMessage;
+                    msg += fixConnectorConfigs(serial, connectorPath, enviroment);
                     return msg;
                 }
                 else
